@@ -22,8 +22,9 @@ public class GuideManager : MonoBehaviour, IListener
         EventManager.Instance.AddListener(EVENT_TYPE.GUIDE_STEP_NEXT, this);
         EventManager.Instance.AddListener(EVENT_TYPE.GUIDE_OVER, this);
         EventManager.Instance.AddListener(EVENT_TYPE.ROUND_END, this);
-        // The manager has already registered, so this post runs Next for step 0.
-        EventManager.Instance.PostNotification(EVENT_TYPE.GUIDE_STEP_NEXT, this);
+        // The manager has already registered, so this post runs Next for step 0; the PassInt
+        // tells each GuideListener which step this is.
+        EventManager.Instance.PostNotification(EVENT_TYPE.GUIDE_STEP_NEXT, this, new PassInt(currentStep));
     }
 
     /// <summary>

@@ -660,6 +660,8 @@ public class BattleManager : MonoBehaviour, IListener
             EventManager.Instance.AddListener(EVENT_TYPE.COMBO_ON, this);
             EventManager.Instance.AddListener(EVENT_TYPE.COMBO_OFF, this);
             EventManager.Instance.AddListener(EVENT_TYPE.SCENE_LOADED, this);
+            EventManager.Instance.AddListener(EVENT_TYPE.RANDOM_EVENT_ON, this);
+            EventManager.Instance.AddListener(EVENT_TYPE.UIBlack_Fade_Next, this);
             
             //sliders
             if (PlayerPrefs.GetInt("Saved") != 1 || PlayerPrefs.GetInt("ContinueMode") != 1)
@@ -723,6 +725,10 @@ public class BattleManager : MonoBehaviour, IListener
             textureConfigure.saveBasic.SaveCurrentState(this);
             PlayerPrefs.SetInt("Saved", 1);
         }
+        // The setup screen's CombosFinder has been read above: it now fills the combo pool and
+        // removes itself at the end of this frame.
+        if (CombosFinder.Instance != null)
+            CombosFinder.Instance.SetStyle();
     }
 
     private void Update()
@@ -1429,6 +1435,26 @@ public class BattleManager : MonoBehaviour, IListener
 
             case EVENT_TYPE.RANDOM_EVENT_ON:
                 mapController.SetActive(true);
+                break;
+            // The result popup's buttons: on to the map, or after the last enemy back to the main
+            // menu, leaving nothing of this run behind (as the defeat button does).
+            case EVENT_TYPE.UIBlack_Fade_Next:
+                popup.SetActive(false);
+                if (CurrentBattle == enemys.Count - 1)
+                {
+                    Destroy(gameObject);
+                    Destroy(SpManager.Instance.gameObject);
+                    if (CombosFinder.Instance != null)
+                        Destroy(CombosFinder.Instance.gameObject);
+                    Destroy(FightingTimer.Instance.gameObject);
+                    Destroy(CoroutineEffectsAssemble.Instance.gameObject);
+                    Destroy(playerCombosPool.gameObject);
+                    EventManager.Instance.PostNotification(EVENT_TYPE.UIBlack_Fade_In, this, new PassInt(0));
+                }
+                else
+                {
+                    mapController.SetActive(true);
+                }
                 break;
             case EVENT_TYPE.SCENE_LOADED:
                 centre = GameObject.Find("Centre");
@@ -2142,8 +2168,8 @@ public class BattleManager : MonoBehaviour, IListener
         
 
         // comboToShow ends as the last non-null player combo in the list. It only gates whether
-        // this filtering runs.
-        if (SpManager.Instance.hitSpot < 6)
+        // this filtering runs, which stops once the queue is full (hitSpot reaches HitsPerRound).
+        if (SpManager.Instance.hitSpot < SpManager.Instance.HitsPerRound)
         {
             if (comboToShow != null)
             {

@@ -3,14 +3,13 @@ using UnityEngine.UI;
 using Fungus;
 using UnityEngine.SceneManagement;
 using FMODUnity;
-using Music;
 
 public class BuffMother : MonoBehaviour
 {
     static BuffMother instance;
     public static BuffMother Instance
     { get { return instance; } set { } }
-    public Object pBuffPrefab, eBuffPrefab;
+    public GameObject pBuffPrefab, eBuffPrefab;
 
     Transform pBuffMother, eBuffMother;
 

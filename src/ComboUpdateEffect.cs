@@ -10,3 +10,8 @@ public class ComboUpdateEffect
     public Combos effect;
     public UpdateType updateType = UpdateType.level;
 }
+
+[Serializable]
+public class ComboUpdateBranch
+{
+}

@@ -70,13 +70,13 @@ public class Debuffer : MonoBehaviour,IListener
         if(isPassive){
             // Passives hide the round counter.
             roundText.transform.parent.gameObject.SetActive(false);
-            // Icon arrays are indexed by the enum's integer value, so their order must match the
-            // enum.
-            buffIcon.sprite = BattleManager.Instance.textureConfigure.passiveConfigure[(int)passiveType];
+            // Icon dictionaries are keyed by the enum value itself, so every type shown needs its
+            // own entry.
+            buffIcon.sprite = BattleManager.Instance.textureConfigure.passiveConfigure[passiveType];
         }else if(isBuff){
-            buffIcon.sprite = BattleManager.Instance.textureConfigure.buffTypeConfigure[(int)buffType];
+            buffIcon.sprite = BattleManager.Instance.textureConfigure.buffTypeConfigure[buffType];
         }else{
-            buffIcon.sprite = BattleManager.Instance.textureConfigure.debuffTypeConfigure[(int)debuffType];
+            buffIcon.sprite = BattleManager.Instance.textureConfigure.debuffTypeConfigure[debuffType];
         }
         EventManager.Instance.AddListener(EVENT_TYPE.ROUND_END, this);
         EventManager.Instance.AddListener(EVENT_TYPE.PLAYER_DAMAGED, this);

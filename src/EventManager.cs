@@ -2,10 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 // 全局通信中心 子主题
-public interface IListener
-{
-	void OnEvent(EVENT_TYPE eventType, Component sender, Object param = null);
-}
 
 // 观察者
 public class EventManager : MonoBehaviour

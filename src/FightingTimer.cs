@@ -147,7 +147,7 @@ public class FightingTimer : MonoBehaviour, IListener
         currentSpot++;
         // The round stops early on either side's death or an interrupt, not only after the last
         // spot.
-        if (currentSpot == maxHitPerRound
+        if (currentSpot == SpManager.Instance.HitsPerRound
             || BattleManager.Instance.Hp <= 0
             || BattleManager.Instance.currentEnemy.hp <= 0
             || roundInterrupt
@@ -175,8 +175,8 @@ public class FightingTimer : MonoBehaviour, IListener
             yield return new WaitForSeconds(timeTemp + timePerHitTemp);
             SpineCtrlADB_Clear();
             yield return null;              
-            // currentSpot is below maxHitPerRound here, so both per-spot arrays must hold at least
-            // maxHitPerRound entries.
+            // currentSpot is below SpManager's HitsPerRound (3 to 6, the length of currentHits)
+            // here, and enemyHitInThisRound always holds six entries.
             if (SpManager.Instance.currentHits[currentSpot] == 2)
             {
                 e_SpineController.enemyIsDefending = true;

@@ -122,9 +122,14 @@ public enum PassiveType
     /// <summary>
     /// 减少受到的伤害
     /// </summary>
-    Damage_Decline
-
+    Damage_Decline,
+    RECOVER_SP_PER_ROUND//每回合恢复蓄力值
 }
+public enum BuffType { TEMP_COMBO, DODGE }//增益类型
+public enum DebuffType { NONE, DAMAGE, EXTRA_DAMAGE_WHEN_DAMAGED, DOUBLE_DAMAGE, HIT_DISABLE, SP_FORCE, FULL_HIT_DAMAGE }//减益类型
+public enum BackGroundsType { Roof, AnHui, Gem_UnderKindom, Snow_Bamboo }//场景背景
+public enum SceneList { Battle_0 = 2 }//Build Settings 场景序号
+public enum BASICSKILLS { ATTACK = 1, DEFENSE = 2, BREAK = 3, GUARD = 4, GHOST = 9 }//1攻 2守 3破 4定 9囧
 /// <summary>
 /// 比值效果类型
 /// </summary>

@@ -335,9 +335,9 @@ public class SpManager : MonoBehaviour, IListener
         //刷新UI
         for (int i = 0; i < BattleManager.Instance.pHitsImages.Length; i++)
         {
-            // Assumes currentHits has at least as many entries as pHitsImages; HitsPerRound sets
-            // its length to 3 to 6.
-            BattleManager.Instance.pHitsImages[i].sprite = BattleManager.Instance.GetBasicSkillIcon(currentHits[i]);
+            // HitsPerRound sets currentHits to 3 to 6 entries; images past them show the empty
+            // slot (0).
+            BattleManager.Instance.pHitsImages[i].sprite = BattleManager.Instance.GetBasicSkillIcon(i < currentHits.Count ? currentHits[i] : 0);
         }
         // Back is enabled only when the first slot holds a move, since slot 0 is filled first and
         // cleared last.
