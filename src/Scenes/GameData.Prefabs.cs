@@ -9,7 +9,8 @@ using Spine.Unity;
 /// </summary>
 public static partial class GameData
 {
-    public static SkeletonDataAsset PlayerSkeleton, EnemySkeleton;
+    static SkeletonDataAsset PlayerSkeleton;
+    public static SkeletonDataAsset EnemySkeleton;
     public static GameObject MenuBackground, PlayerFighter, EnemyFighter, Spark, Shine, DefenseSpark, PreUniqueEffect,
         BuffIcon, EnemyComboElement, PlayerComboElement, ComboTipIcon, EffectTipIcon, TargetTipIcon,
         MainGuide, SpForceGuide, ForestPanel, InnPanel;
@@ -25,7 +26,7 @@ public static partial class GameData
     /// </summary>
     public static SpineController Fighter(GameObject go, bool isPlayer, SkeletonDataAsset data)
     {
-        var skeleton = Add<Spine.Unity.SkeletonAnimation>(go);
+        var skeleton = Add<SkeletonAnimation>(go);
         skeleton.skeletonDataAsset = data;
         skeleton.loop = true;
         skeleton.AnimationName = "idle";
@@ -105,7 +106,7 @@ public static partial class GameData
         menuSkeleton.AddAnimation("idle", 2f);
         menuSkeleton.AddAnimation("start_blade", 2f, ("up", 0.8f), ("off", 1f));
         MenuBackground = P("MainMenuBG");
-        var graphic = Add<Spine.Unity.SkeletonGraphic>(MenuBackground);
+        var graphic = Add<SkeletonGraphic>(MenuBackground);
         graphic.skeletonDataAsset = menuSkeleton;
         graphic.startingAnimation = "idle";
         graphic.startingLoop = true;

@@ -1,6 +1,5 @@
 using Fungus;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Scene 0, the main menu: the blade background (BG_MainMenuBirth), its jump point, the fading
@@ -13,8 +12,8 @@ public static class MainMenuScene
         BuildSettings.Singletons("event:/music/mainMenu");
         var canvas = Ui.Add<Canvas>(null, "Canvas").transform;
         Ui.Go(canvas, "jumpPoint");
-        if (GameData.Config != null)
-            Ui.Add<BG_MainMenuBirth>(canvas, "BG_MainMenuBirth").mainMenuBG = GameData.MenuBackground;
+        _ = GameData.Config; // the shared assets, made on first use
+        Ui.Add<BG_MainMenuBirth>(canvas, "BG_MainMenuBirth").mainMenuBG = GameData.MenuBackground;
         Ui.Text(canvas, "Text_Version").gameObject.AddComponent<CurrentVersion>();
         var flowchart = Ui.Add<Flowchart>(canvas, "Flowchart");
         var master = Ui.Go(flowchart.transform, "Character_BladeMaster");

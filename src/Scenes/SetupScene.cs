@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using Fungus;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// Scene 1, the setup screen: CombosFinder and everything it finds (hand choice, the three styles
