@@ -95,6 +95,7 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
+            if (typeof(Transform).IsAssignableFrom(type)) return transform;
             var c = (Component)Activator.CreateInstance(type, true);
             Engine.Attach(this, c);
             Engine.Awaken(c);
@@ -943,7 +944,7 @@ namespace UnityEngine
 
         static string TextOf(Component c)
         {
-            var p = c.GetType().GetProperty("text", typeof(string));
+            var p = c.GetType().GetProperty("text", typeof(string)) ?? c.GetType().GetProperty("NameText", typeof(string));
             if (p != null) return (string)p.GetValue(c);
             return c.GetType().GetField("text") is FieldInfo f && f.FieldType == typeof(string) ? (string)f.GetValue(c) : null;
         }
