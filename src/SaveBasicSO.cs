@@ -58,7 +58,7 @@ public class SaveBasicSO : SerializedScriptableObject
         }
         Debug.Log("A");
         // Max hp comes from the first health slider, not from a battle field; LoadSavedState
-        // writes it back to sliders 0 and 2.
+        // writes it back to hpMax and sliders 0 and 2.
         hpMax = battleManager.hpSliders[0].maxValue;
         mapStep = battleManager.mapController.GetComponent<MapControllerV10>().stepIdx;
         var styleString = PlayerPrefs.GetString("style");
@@ -191,7 +191,9 @@ public class SaveBasicSO : SerializedScriptableObject
     [Button]
     public void LoadSavedState(BattleManager battleManager)
     {
-        // Hp is restored before the sliders so their values match the restored health.
+        // Hp is restored before the sliders so their values match the restored health, and after
+        // hpMax, which the Hp setter clamps it to.
+        battleManager.hpMax = (int)hpMax;
         battleManager.Hp = hp;
         battleManager.hpSliders[0].maxValue = hpMax;
         battleManager.hpSliders[0].value = battleManager.Hp;

@@ -28,8 +28,9 @@ public static class BattleScene
         timer.preUniqueEffectsPrefab = GameData.PreUniqueEffect;
         timer.timeRandomUp = 0.15f;
         timer.timeRandomBottom = 0.1f;
-        var bm = Ui.Add<BattleManager>(null, "BattleManager");
-        var buffs = bm.gameObject.AddComponent<BuffMother>();
+        // BuffMother starts first: BattleManager.Start may give it a restored passive (LoadSavedState).
+        var buffs = Ui.Add<BuffMother>(null, "BattleManager");
+        var bm = buffs.gameObject.AddComponent<BattleManager>();
         buffs.pBuffPrefab = buffs.eBuffPrefab = GameData.BuffIcon;
         var sp = Ui.Add<SpManager>(null, "SpManager");
         var effects = Ui.Add<CoroutineEffectsAssemble>(null, "CoroutineEffectsAssemble");
