@@ -33,7 +33,6 @@ namespace UnityEngine
         public override bool Equals(object other) => other == null ? destroyed : other is Object o && this == o;
         public override int GetHashCode() => instanceId;
         public override string ToString() => name + " (" + GetType().Name + ")";
-        public int GetInstanceID() => instanceId;
 
         public static Object Instantiate(Object original) => Engine.Clone(original, null, false);
         public static Object Instantiate(Object original, Transform parent) => Engine.Clone(original, parent, false);
@@ -43,7 +42,6 @@ namespace UnityEngine
         public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object => (T)Engine.Clone(original, parent, worldPositionStays);
 
         public static void Destroy(Object obj) { if (obj) Engine.pendingDestroy.Add(obj); }
-        public static void Destroy(Object obj, float t) { if (obj) Engine.delayedDestroy.Add((obj, Time.time + t)); }
         public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
@@ -52,8 +50,6 @@ namespace UnityEngine
             if (go.transform.parent != null) { Debug.LogWarning("DontDestroyOnLoad only works for root GameObjects: " + go.name); return; }
             go.keptOnLoad = true;
         }
-        public static T FindObjectOfType<T>() where T : Object =>
-            Engine.LiveComponents().Where(c => c.gameObject.activeInHierarchy).OfType<T>().FirstOrDefault();
     }
 
     public sealed class GameObject : Object
@@ -73,16 +69,12 @@ namespace UnityEngine
             order = instanceId;
             Engine.objects.Add(this);
         }
-        public GameObject(string name, params Type[] types) : this(name) { foreach (var t in types) AddComponent(t); }
 
         public GameObject gameObject => this;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => !destroyed && !IsAsset && ActiveChain;
         internal bool ActiveChain => activeSelfFlag && (transform.parent == null || transform.parent.gameObject.ActiveChain);
         internal bool IsAsset => transform.root.gameObject.isAssetRoot;
-        public string tag { get; set; } = "Untagged";
-        public bool CompareTag(string t) => tag == t;
-        public SceneManagement.Scene scene => SceneManagement.SceneManager.GetActiveScene();
 
         public void SetActive(bool value)
         {
@@ -95,7 +87,6 @@ namespace UnityEngine
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
         {
-            if (typeof(Transform).IsAssignableFrom(type)) return transform;
             var c = (Component)Activator.CreateInstance(type, true);
             Engine.Attach(this, c);
             Engine.Awaken(c);
@@ -103,19 +94,13 @@ namespace UnityEngine
         }
         public T GetComponent<T>() => (T)(object)components.FirstOrDefault(c => c is T && !c.destroyed);
         public Component GetComponent(Type type) => components.FirstOrDefault(c => type.IsInstanceOfType(c) && !c.destroyed);
-        public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
         public T GetComponentInChildren<T>(bool includeInactive = false) => GetComponentsInChildren<T>(includeInactive).FirstOrDefault();
         public T[] GetComponentsInChildren<T>(bool includeInactive = false)
         {
             var list = new List<T>();
             Engine.Walk(transform, t => t == transform || includeInactive || t.gameObject.activeSelfFlag,
-                t => list.AddRange(t.gameObject.GetComponents<T>()));
+                t => list.AddRange(t.gameObject.components.Where(c => !c.destroyed).OfType<T>()));
             return list.ToArray();
-        }
-        public T GetComponentInParent<T>()
-        {
-            for (var t = transform; t != null; t = t.parent) { var c = t.gameObject.GetComponent<T>(); if (c != null) return c; }
-            return default;
         }
 
         public static GameObject Find(string name)
@@ -138,14 +123,10 @@ namespace UnityEngine
         public GameObject gameObject { get => owner; internal set => owner = value; }
         public Transform transform => owner?.transform;
         public override string name { get => owner?.name; set { if (owner != null) owner.name = value; } }
-        public string tag { get => owner.tag; set => owner.tag = value; }
-        public bool CompareTag(string t) => owner.CompareTag(t);
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
-        public T[] GetComponents<T>() => owner.GetComponents<T>();
         public T GetComponentInChildren<T>(bool includeInactive = false) => owner.GetComponentInChildren<T>(includeInactive);
         public T[] GetComponentsInChildren<T>(bool includeInactive = false) => owner.GetComponentsInChildren<T>(includeInactive);
-        public T GetComponentInParent<T>() => owner.GetComponentInParent<T>();
     }
 
     public class Transform : Component, IEnumerable
@@ -154,7 +135,6 @@ namespace UnityEngine
         internal readonly List<Transform> children = new List<Transform>();
         public Vector3 localPosition;
         public Vector3 localScale = Vector3.one;
-        public Quaternion localRotation = Quaternion.identity;
 
         public Transform parent { get => parentT; set => SetParent(value, true); }
         public Transform root => parentT == null ? this : parentT.root;
@@ -165,10 +145,7 @@ namespace UnityEngine
             get => parentT == null ? localPosition : parentT.position + localPosition;
             set => localPosition = parentT == null ? value : value - parentT.position;
         }
-        public Quaternion rotation { get => localRotation; set => localRotation = value; }
-        public Vector3 lossyScale => parentT == null ? localScale : Vector3.Scale(parentT.lossyScale, localScale);
 
-        public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
         {
             var world = position;
@@ -180,11 +157,6 @@ namespace UnityEngine
             Engine.ApplyActivation(before);
         }
         internal void SetParentRaw(Transform p) { parentT?.children.Remove(this); parentT = p; p?.children.Add(this); }
-        public int GetSiblingIndex() => parentT == null ? 0 : parentT.children.IndexOf(this);
-        public void SetSiblingIndex(int i) { if (parentT == null) return; parentT.children.Remove(this); parentT.children.Insert(Math.Min(i, parentT.children.Count), this); }
-        public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
-        public void SetAsFirstSibling() => SetSiblingIndex(0);
-        public bool IsChildOf(Transform p) { for (var t = this; t != null; t = t.parentT) if (t == p) return true; return false; }
 
         public Transform Find(string path)
         {
@@ -266,12 +238,9 @@ namespace UnityEngine
             co.Step();
             return co;
         }
-        public Coroutine StartCoroutine(string methodName) =>
-            StartCoroutine((IEnumerator)Engine.Method(GetType(), methodName).Invoke(this, null));
         public void StopCoroutine(IEnumerator routine) { foreach (var c in coroutines.Where(c => c.Holds(routine)).ToList()) c.Stop(); }
         public void StopCoroutine(Coroutine routine) => routine?.Stop();
         public void StopAllCoroutines() { foreach (var c in coroutines.ToList()) c.Stop(); }
-        public void Invoke(string methodName, float time) => StartCoroutine(Engine.Delay(time, () => Engine.Method(GetType(), methodName).Invoke(this, null)));
         public static void print(object message) => Debug.Log(message);
     }
 
@@ -281,7 +250,6 @@ namespace UnityEngine
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
     }
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
 
     public sealed class Coroutine : YieldInstruction
     {
@@ -338,7 +306,6 @@ namespace UnityEngine
             Engine.Call(this, "OnEnable");
         }
         public static T CreateInstance<T>() where T : ScriptableObject => (T)Activator.CreateInstance(typeof(T), true);
-        public static ScriptableObject CreateInstance(Type type) => (ScriptableObject)Activator.CreateInstance(type, true);
     }
 
     public class Sprite : Object
@@ -346,31 +313,22 @@ namespace UnityEngine
         public Sprite() { name = "Sprite"; }
         public Sprite(string name) { this.name = name; }
     }
-    public class Material : Object { }
     public class Renderer : Component
     {
-        public bool enabled = true;
         public int sortingOrder;
-        public string sortingLayerName = "Default";
     }
     public class MeshRenderer : Renderer { }
     public sealed class Camera : Behaviour
     {
-        public static Camera main => GameObject.Find("Main Camera")?.GetComponent<Camera>();
-        public float orthographicSize = 5;
     }
-    public enum RenderMode { ScreenSpaceOverlay, ScreenSpaceCamera, WorldSpace }
     public sealed class Canvas : Behaviour
     {
         public Camera worldCamera;
-        public int sortingOrder;
-        public RenderMode renderMode;
-        public bool overrideSorting;
     }
     public sealed class CanvasGroup : Behaviour
     {
         public float alpha = 1;
-        public bool interactable = true, blocksRaycasts = true, ignoreParentGroups;
+        public bool interactable = true, blocksRaycasts = true;
     }
     public interface ICanvasRaycastFilter { bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera); }
 
@@ -378,15 +336,8 @@ namespace UnityEngine
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
     public sealed class HeaderAttribute : Attribute { public HeaderAttribute(string header) { } }
-    public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
-    public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float height) { } }
-    public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
-    public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
     public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int minLines, int maxLines) { } }
     public sealed class CreateAssetMenuAttribute : Attribute { public string fileName, menuName; public int order; }
-    public sealed class ContextMenuAttribute : Attribute { public ContextMenuAttribute(string itemName) { } }
-    public sealed class RequireComponent : Attribute { public RequireComponent(Type type) { } }
-    public sealed class DisallowMultipleComponent : Attribute { }
 
     // ---- values ----
     public struct Vector2
@@ -395,11 +346,8 @@ namespace UnityEngine
         public Vector2(float x, float y) { this.x = x; this.y = y; }
         public static Vector2 zero => new Vector2(0, 0);
         public static Vector2 one => new Vector2(1, 1);
-        public static Vector2 up => new Vector2(0, 1);
-        public static Vector2 right => new Vector2(1, 0);
         public float magnitude => (float)Math.Sqrt(x * x + y * y);
         public static Vector2 Scale(Vector2 a, Vector2 b) => new Vector2(a.x * b.x, a.y * b.y);
-        public static Vector2 Lerp(Vector2 a, Vector2 b, float t) { t = Mathf.Clamp01(t); return a + (b - a) * t; }
         public static Vector2 operator +(Vector2 a, Vector2 b) => new Vector2(a.x + b.x, a.y + b.y);
         public static Vector2 operator -(Vector2 a, Vector2 b) => new Vector2(a.x - b.x, a.y - b.y);
         public static Vector2 operator -(Vector2 a) => new Vector2(-a.x, -a.y);
@@ -422,12 +370,7 @@ namespace UnityEngine
         public Vector3(float x, float y) : this(x, y, 0) { }
         public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 one => new Vector3(1, 1, 1);
-        public static Vector3 up => new Vector3(0, 1, 0);
-        public static Vector3 right => new Vector3(1, 0, 0);
-        public static Vector3 forward => new Vector3(0, 0, 1);
         public float magnitude => (float)Math.Sqrt(x * x + y * y + z * z);
-        public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
-        public static Vector3 Scale(Vector3 a, Vector3 b) => new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
         public static Vector3 Lerp(Vector3 a, Vector3 b, float t) { t = Mathf.Clamp01(t); return LerpUnclamped(a, b, t); }
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => a + (b - a) * t;
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
@@ -443,18 +386,10 @@ namespace UnityEngine
         public override string ToString() => $"({x:F2}, {y:F2}, {z:F2})";
     }
 
-    public struct Quaternion
-    {
-        public float x, y, z, w;
-        public Quaternion(float x, float y, float z, float w) { this.x = x; this.y = y; this.z = z; this.w = w; }
-        public static Quaternion identity => new Quaternion(0, 0, 0, 1);
-    }
-
     public struct Rect
     {
         public float x, y, width, height;
         public Rect(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public Vector2 center => new Vector2(x + width / 2, y + height / 2);
     }
 
     public struct Color
@@ -463,18 +398,7 @@ namespace UnityEngine
         public Color(float r, float g, float b, float a) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public Color(float r, float g, float b) : this(r, g, b, 1) { }
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
         public static Color red => new Color(1, 0, 0);
-        public static Color green => new Color(0, 1, 0);
-        public static Color blue => new Color(0, 0, 1);
-        public static Color yellow => new Color(1, 0.92f, 0.016f);
-        public static Color gray => new Color(0.5f, 0.5f, 0.5f);
-        public static Color clear => new Color(0, 0, 0, 0);
-        public static Color Lerp(Color x, Color y, float t)
-        {
-            t = Mathf.Clamp01(t);
-            return new Color(x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t);
-        }
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
         public static bool operator !=(Color x, Color y) => !(x == y);
         public override bool Equals(object o) => o is Color c && this == c;
@@ -484,33 +408,18 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
         public static float Abs(float f) => Math.Abs(f);
-        public static int Abs(int i) => Math.Abs(i);
         public static float Pow(float f, float p) => (float)Math.Pow(f, p);
-        public static float Sqrt(float f) => (float)Math.Sqrt(f);
-        public static float Sin(float f) => (float)Math.Sin(f);
-        public static float Min(float a, float b) => Math.Min(a, b);
-        public static int Min(int a, int b) => Math.Min(a, b);
-        public static float Max(float a, float b) => Math.Max(a, b);
-        public static int Max(int a, int b) => Math.Max(a, b);
         public static float Clamp(float v, float min, float max) => v < min ? min : v > max ? max : v;
-        public static int Clamp(int v, int min, int max) => v < min ? min : v > max ? max : v;
         public static float Clamp01(float v) => Clamp(v, 0, 1);
         public static float Lerp(float a, float b, float t) => a + (b - a) * Clamp01(t);
-        public static int RoundToInt(float f) => (int)Math.Round(f, MidpointRounding.ToEven);
-        public static int FloorToInt(float f) => (int)Math.Floor(f);
-        public static int CeilToInt(float f) => (int)Math.Ceiling(f);
-        public static float Round(float f) => (float)Math.Round(f, MidpointRounding.ToEven);
     }
 
     public static class Time
     {
         public static float timeScale = 1;
         public static float deltaTime { get; internal set; }
-        public static float unscaledDeltaTime { get; internal set; }
         public static float time { get; internal set; }
-        public static float unscaledTime { get; internal set; }
         public static int frameCount { get; internal set; }
     }
 
@@ -520,7 +429,6 @@ namespace UnityEngine
         public static void InitState(int seed) => rng = new System.Random(seed);
         public static int Range(int minInclusive, int maxExclusive) => maxExclusive <= minInclusive ? minInclusive : rng.Next(minInclusive, maxExclusive);
         public static float Range(float minInclusive, float maxInclusive) => minInclusive + (float)rng.NextDouble() * (maxInclusive - minInclusive);
-        public static float value => (float)rng.NextDouble();
     }
 
     public static class PlayerPrefs
@@ -552,8 +460,6 @@ namespace UnityEngine
         public static void SetInt(string key, int value) => prefs[key] = value;
         public static void SetFloat(string key, float value) => prefs[key] = value;
         public static void SetString(string key, string value) => prefs[key] = value ?? "";
-        public static bool HasKey(string key) => prefs.ContainsKey(key);
-        public static void DeleteKey(string key) => prefs.Remove(key);
         public static void DeleteAll() => prefs.Clear();
     }
 
@@ -569,27 +475,19 @@ namespace UnityEngine
     {
         internal static readonly HashSet<KeyCode> pressed = new HashSet<KeyCode>(), down = new HashSet<KeyCode>();
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKey(KeyCode key) => down.Contains(key);
-        public static bool GetMouseButtonDown(int button) => false;
     }
 
     public static class Application
     {
         public static string version => "1.0.0";
-        public static string productName => "Game";
-        public static bool isPlaying => true;
-        public static int targetFrameRate = -1;
         public static void OpenURL(string url) => Debug.Log("[OpenURL] " + url);
-        public static void Quit() => Debug.Log("[Quit]");
     }
 
     public static class Debug
     {
         public static void Log(object message) => EngineHost.Print(Convert.ToString(message));
-        public static void Log(object message, Object context) => Log(message);
         public static void LogWarning(object message) => EngineHost.Print("[Warning] " + message);
         public static void LogError(object message) => EngineHost.Print("[Error] " + message);
-        public static void LogError(object message, Object context) => LogError(message);
         public static void LogException(Exception e) => EngineHost.Print("[Exception] " + e.GetType().Name + ": " + e.Message + "\n" + string.Join("\n", (e.StackTrace ?? "").Split('\n').Take(4)));
     }
 }
@@ -606,13 +504,11 @@ namespace UnityEngine.Events
         internal readonly List<Delegate> runtime = new List<Delegate>();
         internal IEnumerable<Delegate> Calls => persistent.Concat(runtime).ToList();
         public void RemoveAllListeners() => runtime.Clear();
-        public int GetPersistentEventCount() => persistent.Count;
     }
 
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) => runtime.Add(call);
-        public void RemoveListener(UnityAction call) => runtime.Remove(call);
         public void AddPersistentListener(UnityAction call) => persistent.Add(call);
         public void Invoke() { foreach (UnityAction c in Calls) c(); }
     }
@@ -620,7 +516,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) => runtime.Add(call);
-        public void RemoveListener(UnityAction<T0> call) => runtime.Remove(call);
         public void AddPersistentListener(UnityAction<T0> call) => persistent.Add(call);
         public void Invoke(T0 arg) { foreach (UnityAction<T0> c in Calls) c(arg); }
     }
@@ -635,7 +530,6 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<Object> pendingDestroy = new List<Object>();
-        internal static readonly List<(Object obj, float at)> delayedDestroy = new List<(Object, float)>();
         internal static readonly List<Action> buildSettings = new List<Action>();
         internal static int building, activeScene = -1;
         internal static int? pendingScene;
@@ -760,12 +654,12 @@ namespace UnityEngine
 
         static GameObject CloneTree(GameObject src, Dictionary<Object, Object> map)
         {
-            var go = new GameObject(src.name) { activeSelfFlag = src.activeSelfFlag, tag = src.tag };
+            var go = new GameObject(src.name) { activeSelfFlag = src.activeSelfFlag };
             map[src] = go;
             var st = (RectTransform)src.transform;
             var dt = (RectTransform)go.transform;
             map[st] = dt;
-            dt.localPosition = st.localPosition; dt.localScale = st.localScale; dt.localRotation = st.localRotation;
+            dt.localPosition = st.localPosition; dt.localScale = st.localScale;
             dt.anchorMin = st.anchorMin; dt.anchorMax = st.anchorMax; dt.pivot = st.pivot; dt.sizeDelta = st.sizeDelta;
             foreach (var c in src.components.Where(c => !(c is Transform) && !c.destroyed))
             {
@@ -872,10 +766,8 @@ namespace UnityEngine
 
         internal static void Frame(float dt)
         {
-            Time.unscaledDeltaTime = dt;
             Time.deltaTime = dt * Time.timeScale;
             Time.time += Time.deltaTime;
-            Time.unscaledTime += dt;
             Time.frameCount++;
             Input.down.Clear();
             Input.down.UnionWith(Input.pressed);
@@ -897,7 +789,6 @@ namespace UnityEngine
             foreach (var mb in LiveBehaviours().OfType<MonoBehaviour>())
                 foreach (var co in mb.coroutines.ToList()) co.Tick();
             EngineHost.RaiseAfterCoroutines(Time.deltaTime);
-            foreach (var d in delayedDestroy.Where(d => d.at <= Time.time).ToList()) { delayedDestroy.Remove(d); pendingDestroy.Add(d.obj); }
             while (pendingDestroy.Count > 0)
             {
                 var list = pendingDestroy.ToList();
@@ -908,7 +799,6 @@ namespace UnityEngine
             if (pendingScene is int next) { pendingScene = null; LoadNow(next); }
         }
 
-        internal static IEnumerator Delay(float t, Action a) { yield return new WaitForSeconds(t); a(); }
     }
 
     // The stand-in's host side: what Unity's player does around the scripts (start, frames, keys, clicks, the screen).
@@ -963,7 +853,6 @@ namespace UnityEngine
             {
                 var group = t.gameObject.GetComponent<CanvasGroup>();
                 if (group != null && !group.interactable) return name + " is blocked by the CanvasGroup on " + t.name;
-                if (group != null && group.ignoreParentGroups) break;
             }
             try { button.onClick.Invoke(); }
             catch (Exception e) { Debug.LogException(e is TargetInvocationException ti ? ti.InnerException : e); }
@@ -994,11 +883,10 @@ namespace UnityEngine
             foreach (var root in Engine.SceneObjects().Where(o => o.transform.parent == null)) Engine.DestroyNow(root);
             Engine.objects.RemoveAll(o => o.destroyed);
             Engine.pendingDestroy.Clear();
-            Engine.delayedDestroy.Clear();
             Engine.pendingScene = null;
             Engine.activeScene = -1;
             Time.timeScale = 1;
-            Time.time = Time.unscaledTime = 0;
+            Time.time = 0;
             Input.pressed.Clear();
             Input.down.Clear();
             Logged.Clear();

@@ -10,7 +10,7 @@ public static class Ui
 {
     public static GameObject Go(Transform parent, string name, bool active = true)
     {
-        var go = new GameObject(name, typeof(RectTransform));
+        var go = new GameObject(name);
         if (parent != null)
             go.transform.SetParent(parent, false);
         if (!active)
