@@ -12,6 +12,13 @@ public static class Program
         BuildSettings.Register();
         EngineHost.LoadSceneNow(0);
         EngineHost.Frame(0.02f);
+        try { Play(); }
+        // As Unity's player does when the application quits.
+        finally { PlayerPrefs.Save(); }
+    }
+
+    static void Play()
+    {
         string line;
         while ((line = Console.ReadLine()) != null)
         {
