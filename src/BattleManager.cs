@@ -1437,19 +1437,12 @@ public class BattleManager : MonoBehaviour, IListener
                 mapController.SetActive(true);
                 break;
             // The result popup's buttons: on to the map, or after the last enemy back to the main
-            // menu, leaving nothing of this run behind (as the defeat button does).
+            // menu the way the defeat button goes (TotalPopup.EndRun).
             case EVENT_TYPE.UIBlack_Fade_Next:
                 popup.SetActive(false);
                 if (CurrentBattle == enemys.Count - 1)
                 {
-                    Destroy(gameObject);
-                    Destroy(SpManager.Instance.gameObject);
-                    if (CombosFinder.Instance != null)
-                        Destroy(CombosFinder.Instance.gameObject);
-                    Destroy(FightingTimer.Instance.gameObject);
-                    Destroy(CoroutineEffectsAssemble.Instance.gameObject);
-                    Destroy(playerCombosPool.gameObject);
-                    EventManager.Instance.PostNotification(EVENT_TYPE.UIBlack_Fade_In, this, new PassInt(0));
+                    ((TotalPopup)sender).EndRun();
                 }
                 else
                 {

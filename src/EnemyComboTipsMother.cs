@@ -1,6 +1,5 @@
 using System.Linq;
 using UnityEngine;
-using UnityEngine.UI;
 
 /// <summary>
 /// One of the six enemy combo tip slots (pnl_eComboTips1..6). Its two child panels hold the icons:
@@ -20,28 +19,17 @@ public class EnemyComboTipsMother : MonoBehaviour
     public void AddOneComboIcons(Combos combo)
     {
         GameObject icon;
-        Transform parent;
         if (combo.combos.Last() == (int)BASICSKILLS.DEFENSE)
         {
-            parent = transform.GetChild(0);
-            icon = (GameObject)Instantiate(comboIconPrefab, parent, false);
+            icon = (GameObject)Instantiate(comboIconPrefab, transform.GetChild(0), false);
             icon.GetComponent<OneComboIcon>().combo = combo;
         }
         else
         {
-            parent = transform.GetChild(1);
-            icon = (GameObject)Instantiate(effectIconPrefab, parent, false);
+            icon = (GameObject)Instantiate(effectIconPrefab, transform.GetChild(1), false);
             icon.GetComponent<OneEffectIcon>().combo = combo;
         }
-        icon.GetComponent<Image>().sprite = BattleManager.Instance.GetEffectIcon(combo.effectType, combo);
-        icon.GetComponentInChildren<Text>().text = BattleManager.Instance.GetEffectValueUnderIcon(combo);
-        //需要对上的玩家招式
-        foreach (var hit in combo.targetHit)
-        {
-            var target = ((GameObject)Instantiate(targetIconPrefab, parent, false)).GetComponent<OneTargetIcon>();
-            target.combo = combo;
-            target.GetComponent<Image>().sprite = BattleManager.Instance.GetBasicSkillIcon(hit);
-        }
+        PlayerComboTipsMother.ShowComboIcons(icon, targetIconPrefab, combo);
     }
 
     public void ResetAllComboIcons()

@@ -15,14 +15,23 @@ public class PlayerComboTipsMother : MonoBehaviour
 
     public void AddOneComboIcons(Combos combo)
     {
-        var icon = ((GameObject)Instantiate(comboIconPrefab, transform, false)).GetComponent<OneComboIcon>();
-        icon.combo = combo;
+        var icon = (GameObject)Instantiate(comboIconPrefab, transform, false);
+        icon.GetComponent<OneComboIcon>().combo = combo;
+        ShowComboIcons(icon, targetIconPrefab, combo);
+    }
+
+    /// <summary>
+    /// Gives a combo's effect icon its sprite and the value under it, then adds beside it one
+    /// OneTargetIcon per move the combo must meet (targetHit). Both tips mothers use it.
+    /// </summary>
+    public static void ShowComboIcons(GameObject icon, Object targetIconPrefab, Combos combo)
+    {
         icon.GetComponent<Image>().sprite = BattleManager.Instance.GetEffectIcon(combo.effectType, combo);
         icon.GetComponentInChildren<Text>().text = BattleManager.Instance.GetEffectValueUnderIcon(combo);
-        //需要对上的敌方招式
+        //需要对上的招式
         foreach (var hit in combo.targetHit)
         {
-            var target = ((GameObject)Instantiate(targetIconPrefab, transform, false)).GetComponent<OneTargetIcon>();
+            var target = ((GameObject)Instantiate(targetIconPrefab, icon.transform.parent, false)).GetComponent<OneTargetIcon>();
             target.combo = combo;
             target.GetComponent<Image>().sprite = BattleManager.Instance.GetBasicSkillIcon(hit);
         }

@@ -38,19 +38,7 @@ public class TotalPopup : MonoBehaviour, IListener
         victoryBtn.GetComponent<Button>().onClick.AddListener(() => {
             EventManager.Instance.PostNotification(EVENT_TYPE.UIBlack_Fade_Next, this);
         });
-        defeatBtn.GetComponent<Button>().onClick.AddListener(() => {
-            // A loss destroys the persistent battle singletons and the combo pool before fading
-            // with PassInt(0), so the next run builds them fresh. CombosFinder may not exist,
-            // hence its null check.
-            Destroy(BattleManager.Instance.gameObject);
-            Destroy( SpManager.Instance.gameObject);
-            if (CombosFinder.Instance != null)
-                Destroy( CombosFinder.Instance.gameObject);
-            Destroy( FightingTimer.Instance.gameObject);
-            Destroy(CoroutineEffectsAssemble.Instance.gameObject);
-            Destroy(playerCombosPool.gameObject);
-            EventManager.Instance.PostNotification(EVENT_TYPE.UIBlack_Fade_In, this, new PassInt(0));
-        });
+        defeatBtn.GetComponent<Button>().onClick.AddListener(EndRun);
         surveyBtn.GetComponent<Button>().onClick.AddListener(() => {
             Application.OpenURL("https://survey.example/form");
             EventManager.Instance.PostNotification(EVENT_TYPE.UIBlack_Fade_Next, this);
@@ -59,6 +47,24 @@ public class TotalPopup : MonoBehaviour, IListener
             Application.OpenURL("https://reviews.example/app/review");
             EventManager.Instance.PostNotification(EVENT_TYPE.UIBlack_Fade_Next, this);
         });
+    }
+
+    /// <summary>
+    /// Ends the run: the defeat button, and BattleManager after the last enemy's win.
+    /// </summary>
+    public void EndRun()
+    {
+        // A loss destroys the persistent battle singletons and the combo pool before fading
+        // with PassInt(0), so the next run builds them fresh. CombosFinder may not exist,
+        // hence its null check.
+        Destroy(BattleManager.Instance.gameObject);
+        Destroy( SpManager.Instance.gameObject);
+        if (CombosFinder.Instance != null)
+            Destroy( CombosFinder.Instance.gameObject);
+        Destroy( FightingTimer.Instance.gameObject);
+        Destroy(CoroutineEffectsAssemble.Instance.gameObject);
+        Destroy(playerCombosPool.gameObject);
+        EventManager.Instance.PostNotification(EVENT_TYPE.UIBlack_Fade_In, this, new PassInt(0));
     }
 
     public void OnEvent(EVENT_TYPE eventType, Component sender, UnityEngine.Object param = null)
