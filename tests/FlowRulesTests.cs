@@ -134,10 +134,7 @@ public class FlowRulesTests
         Assert.Equal((62, 70), (B.Hp, B.hpMax));
         var pool = PlayerCombosPool.Instance.pCombosPool.Select(c => c.comboName).ToArray();
 
-        // The game closes and starts again: PlayerPrefs and the save asset stay.
-        EngineHost.Reset();
-        EngineHost.LoadSceneNow(0);
-        EngineHost.Frame(0.02f);
+        Play.Restart();
         Play.Click("Button_Continue");
         Play.Wait(4);
         Assert.Equal((62, 70, 70f), (B.Hp, B.hpMax, B.hpSliders[0].maxValue));

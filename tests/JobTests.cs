@@ -191,10 +191,7 @@ public class JobTests
         EnemyDown();
         Play.Click("Button_Victory");
         Play.Click("Button_NextEnemy");
-        // The game closes and starts again: PlayerPrefs and the save asset stay.
-        EngineHost.Reset();
-        EngineHost.LoadSceneNow(0);
-        EngineHost.Frame(0.02f);
+        Play.Restart();
         Play.Click("Button_Continue");
         Play.Wait(4);
         Assert.Equal(2, Scene);

@@ -18,6 +18,15 @@ static class Play
         EngineHost.Frame(0.02f);
     }
 
+    // The game closes and starts again: PlayerPrefs stay, the assets are made anew.
+    public static void Restart()
+    {
+        EngineHost.Reset();
+        BuildSettings.Register();
+        EngineHost.LoadSceneNow(0);
+        EngineHost.Frame(0.02f);
+    }
+
     public static void Click(string name)
     {
         Assert.Null(EngineHost.Click(name));

@@ -34,6 +34,6 @@ public static class BuildSettings
         f.dead = "event:/effects/dead";
         f.eUnique = "event:/effects/special/eUnique";
         Ui.Add<ScenesSwitcher>(null, "ScenesSwitcher");
-        Ui.Add<GameSaveManager>(null, "GameSaveManager");
+        Ui.Add<GameSaveManager>(null, "GameSaveManager").textureConfigure = GameData.Config;
     }
 }
