@@ -159,6 +159,7 @@ public class AdventureForest : SerializedMonoBehaviour
                 }
                 while (BattleManager.Instance.currentCombos.Contains(cb));
                 BattleManager.Instance.currentCombos.Add(cb);
+                BattleManager.Instance.currentPlayer.combos.Add(cb);
                 BattleManager.Instance.pCombosLvl.Add(cb, 0);
                 BattleManager.Instance.SetComboInList(true, cb);
                 // Built after cb is set, so "{cb}" in node 12 names the new combo.

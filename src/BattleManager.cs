@@ -621,7 +621,7 @@ public class BattleManager : MonoBehaviour, IListener
                 hpSliders[1].maxValue = currentEnemy.hp;
                 hpSliders[3].maxValue = currentEnemy.hp;
                 currentEnemy.hits = enemys[defaultBattle].hits;
-                currentEnemy.combos = enemys[defaultBattle].combos;
+                currentEnemy.combos = new List<Combos>(enemys[defaultBattle].combos);
                 
             }
             else
@@ -1066,13 +1066,12 @@ public class BattleManager : MonoBehaviour, IListener
                 EventManager.Instance.PostNotification(EVENT_TYPE.E_DEFENSE, this);
                 EffectsAssembly.DefenseBasic(true);
                 // CombosStart is called once per working combo whose targetHit contains the enemy
-                // move. Each call passes the whole list, so the list can be applied more than
-                // once.
+                // move, with that combo alone.
                 foreach (var var in pCombosWorking)
                 {
                     if (var.targetHit.Contains(enemyHitInThisRound[hit]))
                     {
-                        CombosStart(false, false, pCombosWorking);
+                        CombosStart(false, false, new List<Combos> { var });
                     }
                 }
                 CombosStart(true, false, eCombosWorking);
@@ -1087,7 +1086,7 @@ public class BattleManager : MonoBehaviour, IListener
                 {
                     if (var.targetHit.Contains(SpManager.Instance.currentHits[hit]))
                     {
-                        CombosStart(true, false, eCombosWorking);
+                        CombosStart(true, false, new List<Combos> { var });
                     }
                 }
                 CombosStart(false, false, pCombosWorking);
@@ -1110,7 +1109,7 @@ public class BattleManager : MonoBehaviour, IListener
                 {
                     if (var.targetHit.Contains(SpManager.Instance.currentHits[hit]))
                     {
-                        CombosStart(true, false, eCombosWorking);
+                        CombosStart(true, false, new List<Combos> { var });
                     }
                 }
                 CombosStart(false, false, pCombosWorking);
@@ -1127,7 +1126,7 @@ public class BattleManager : MonoBehaviour, IListener
                 {
                     if (var.targetHit.Contains(SpManager.Instance.currentHits[hit]))
                     {
-                        CombosStart(true, false, eCombosWorking);
+                        CombosStart(true, false, new List<Combos> { var });
                     }
                 }
                 CombosStart(false, false, pCombosWorking);
@@ -1154,7 +1153,7 @@ public class BattleManager : MonoBehaviour, IListener
                 {
                     if (var.targetHit.Contains(enemyHitInThisRound[hit]))
                     {
-                        CombosStart(false, false, pCombosWorking);
+                        CombosStart(false, false, new List<Combos> { var });
                     }
                 }
                 CombosStart(true, false, eCombosWorking);
@@ -1176,7 +1175,7 @@ public class BattleManager : MonoBehaviour, IListener
                 {
                     if (var.targetHit.Contains(enemyHitInThisRound[hit]))
                     {
-                        CombosStart(false, false, pCombosWorking);
+                        CombosStart(false, false, new List<Combos> { var });
                     }
                 }
                 CombosStart(true, false, eCombosWorking);
@@ -1192,7 +1191,7 @@ public class BattleManager : MonoBehaviour, IListener
                 {
                     if (var.targetHit.Contains(SpManager.Instance.currentHits[hit]))
                     {
-                        CombosStart(true, false, eCombosWorking);
+                        CombosStart(true, false, new List<Combos> { var });
                     }
                 }
                 CombosStart(false, false, pCombosWorking);
@@ -1516,9 +1515,9 @@ public class BattleManager : MonoBehaviour, IListener
     }
     /// <summary>
     /// Swaps the enemy Spine instance and copies the stats for index battle into currentEnemy. The
-    /// hits and combos lists are shared by reference, not copied, so the round-end removal of
-    /// temporary combos edits the source asset's list. Finally it refreshes the moves and the
-    /// sliders and writes a save point.
+    /// hits list is shared by reference; the combos list is copied, so the temporary combos added
+    /// and removed at round end stay off the source asset's list. Finally it refreshes the moves
+    /// and the sliders and writes a save point.
     /// </summary>
     public void LoadEnemy(int battle,bool noHp =false)
     {
@@ -1537,7 +1536,7 @@ public class BattleManager : MonoBehaviour, IListener
         currentEnemy.ef = enemys[battle].ef;
         currentEnemy.dex = enemys[battle].dex;
         currentEnemy.hits = enemys[battle].hits;
-        currentEnemy.combos = enemys[battle].combos;
+        currentEnemy.combos = new List<Combos>(enemys[battle].combos);
 
         //再次刷新出敌方招式
         RefreshEnemyHitInThisRound();

@@ -38,14 +38,18 @@ public class SpManager : MonoBehaviour, IListener
     private int spLimitsD = 6;
     private int spLimitsB = 6;
     /// <summary>
-    /// The setter rebuilds currentHits as a list of zeros of the new length, which also clears
-    /// every queued move; values outside 3 to 6 keep the old list.
+    /// The setter undoes every queued move, returning its point, then rebuilds currentHits as a
+    /// list of zeros of the new length; values outside 3 to 6 keep the old list.
     /// </summary>
     public int HitsPerRound
     {
         get => hitsPerRound;
         set
         {
+            while (hitSpot > 0)
+            {
+                SkBack();
+            }
             hitsPerRound = value;
             hitsPerRoundText.text = String.Format("每回合{0}招", hitsPerRound);
             switch (hitsPerRound)

@@ -294,6 +294,19 @@ public class BattleRulesTests
     }
 
     [Fact]
+    public void FightInHit_TwoCombosEndingOnTheSameMoveFireOnceEach()
+    {
+        Play.Fresh(2);
+        var clear = Learn(Data.longSaberCombos[3]);               // 拨云: 守 vs 破, 2 more 攻 next round
+        var burn = Learn(Data.commonCombos[1]);                   // 燃血: 攻守 vs any, Hp into shield
+        Exchange(0, 1, 2);
+        Exchange(1, 2, 3);
+        foreach (var combo in new[] { clear, burn })
+            Assert.Single(EngineHost.Logged, l => l.Contains("发动连招：<color=#BA6DEB>" + combo.comboName + "<"));
+        Assert.Equal((2, 14), (Sp.SpTempA, Bm.Shield));                 // 燃血's 18, less 蛮力's 4
+    }
+
+    [Fact]
     public void GetHanNumber_WritesChineseNumerals()
     {
         Play.Fresh(2);
@@ -377,6 +390,18 @@ public class BattleRulesTests
     }
 
     [Fact]
+    public void HitsPerRoundChange_WithMovesQueuedEmptiesTheQueueAndReturnsThePoints()
+    {
+        Play.Fresh(2);
+        Sp.Button_forceUp();
+        foreach (var key in new[] { KeyCode.Alpha1, KeyCode.Alpha2, KeyCode.Alpha3 })
+            Play.Key(key);
+        Play.Click("Button_HitsMinus");
+        Assert.Equal(new List<int> { 0, 0, 0, 0, 0 }, Sp.currentHits);
+        Assert.Equal((0, (6, 6, 6)), (Sp.hitSpot, Points()));
+    }
+
+    [Fact]
     public void BuffMother_TempComboIsHeldTwiceAtMostAndDodgeStacksOnOneIcon()
     {
         Play.Fresh(2);
@@ -388,6 +413,7 @@ public class BattleRulesTests
         Assert.Equal(new[] { chance }, Bm.eTempCombosDic2.Keys);
         EndRound();
         Assert.Equal(2, Bm.currentEnemy.combos.Count(c => c == chance));
+        Assert.DoesNotContain(chance, Data.enemys_Kids[1].combos);  // the fighter's own list, not the asset's
         Assert.Empty(Bm.eTempCombosDic);
         EndRound();
         Assert.DoesNotContain(chance, Bm.currentEnemy.combos);

@@ -99,6 +99,12 @@ public class FlowRulesTests
         Assert.Equal(1, PlayerPrefs.GetInt("Saved"));
         WinRun();
         Assert.Equal((2, 2, 0), (PlayerPrefs.GetInt("WonTime_SingleSaber"), PlayerPrefs.GetInt("WinnerStep"), PlayerPrefs.GetInt("Saved")));
+
+        // A style won twice still counts for the title once the other two are won.
+        PlayerPrefs.SetInt("WonTime_LongSaber", 1);
+        Play.Click("Button_Victory");
+        Play.Wait(2);
+        Assert.Equal("刀痴", Play.Find<Fungus.Character>("Character_BladeMaster").NameText);
     }
 
     [Fact]
@@ -131,6 +137,7 @@ public class FlowRulesTests
         Play.Click("Button_Forest");
         Play.Click("以血祭碑，强健体魄（Hp-5，Hp上限+10）"); // 55/70
         Play.Click("Button_NextEnemy"); // heals 7 and saves the new battle's start
+        Assert.Equal(2, B.playerComboList.GetComponentsInChildren<ComboMiniInfoBtn>().Length); // the learned combo stays listed
         Assert.Equal((62, 70), (B.Hp, B.hpMax));
         var pool = PlayerCombosPool.Instance.pCombosPool.Select(c => c.comboName).ToArray();
 
