@@ -40,6 +40,13 @@ public static class Program
                     if (refused != null) Console.WriteLine("(refused: " + refused + ")");
                     EngineHost.Frame(0.02f);
                     break;
+                case "set":
+                    var last = arg.LastIndexOf(' ');
+                    if (last < 0 || !float.TryParse(arg.Substring(last + 1), NumberStyles.Float, CultureInfo.InvariantCulture, out var value)) { Console.WriteLine("(set NAME VALUE)"); break; }
+                    refused = EngineHost.Set(arg.Substring(0, last), value);
+                    if (refused != null) Console.WriteLine("(refused: " + refused + ")");
+                    EngineHost.Frame(0.02f);
+                    break;
                 case "key":
                     if (Enum.TryParse(arg, out KeyCode key)) { EngineHost.PressKey(key); EngineHost.Frame(0.02f); }
                     else Console.WriteLine("(unknown key " + arg + ")");
@@ -51,7 +58,7 @@ public static class Program
                     Console.WriteLine(EngineHost.Screen());
                     break;
                 default:
-                    Console.WriteLine("(commands: load N, click NAME, key KEY, wait SECONDS, show, quit)");
+                    Console.WriteLine("(commands: load N, click NAME, set NAME VALUE, key KEY, wait SECONDS, show, quit)");
                     break;
             }
         }

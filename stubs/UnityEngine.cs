@@ -841,20 +841,31 @@ namespace UnityEngine
         static string LabelOf(GameObject go) =>
             go.GetComponentsInChildren<Component>().Select(TextOf).FirstOrDefault(t => !string.IsNullOrEmpty(t));
 
-        public static string Click(string name)
+        public static string Click(string name) => Use(name, "button", c => c is UI.Button, c => ((UI.Button)c).onClick.Invoke());
+
+        // As a player's drag or pick: a slider through `value` (onValueChanged fires), a dropdown to one of its options.
+        public static string Set(string name, float value) => Use(name, "slider or dropdown", c => c is UI.Slider || c is TMPro.TMP_Dropdown, c =>
         {
-            var buttons = Engine.LiveComponents().OfType<UI.Button>()
+            if (c is UI.Slider s) s.value = value;
+            else ((TMPro.TMP_Dropdown)c).value = Math.Clamp((int)value, 0, ((TMPro.TMP_Dropdown)c).options.Count - 1);
+        });
+
+        // A control as a player reaches it (by object name, path or visible text): only when it is active, enabled,
+        // interactable and no CanvasGroup above it blocks it. Returns why it was refused, or null once used.
+        static string Use(string name, string kind, Func<Behaviour, bool> isKind, Action<Behaviour> use)
+        {
+            var controls = Engine.LiveComponents().OfType<Behaviour>().Where(isKind)
                 .Where(b => b.name == name || PathOf(b.gameObject).EndsWith("/" + name) || PathOf(b.gameObject) == name || LabelOf(b.gameObject) == name).ToList();
-            if (buttons.Count == 0) return "no button " + name;
-            var button = buttons.FirstOrDefault(b => b.gameObject.activeInHierarchy);
-            if (button == null) return name + " is hidden";
-            if (!button.interactable || !button.enabled) return name + " is not interactable";
-            for (var t = button.transform; t != null; t = t.parent)
+            if (controls.Count == 0) return "no " + kind + " " + name;
+            var control = controls.FirstOrDefault(b => b.gameObject.activeInHierarchy);
+            if (control == null) return name + " is hidden";
+            if (control is UI.Selectable selectable && !selectable.interactable || !control.enabled) return name + " is not interactable";
+            for (var t = control.transform; t != null; t = t.parent)
             {
                 var group = t.gameObject.GetComponent<CanvasGroup>();
                 if (group != null && !group.interactable) return name + " is blocked by the CanvasGroup on " + t.name;
             }
-            try { button.onClick.Invoke(); }
+            try { use(control); }
             catch (Exception e) { Debug.LogException(e is TargetInvocationException ti ? ti.InnerException : e); }
             return null;
         }
@@ -871,6 +882,10 @@ namespace UnityEngine
                             lines.Add("button " + t.name + " [" + LabelOf(t.gameObject) + "]" + (b.interactable ? "" : " (disabled)"));
                         else if (c is UI.Slider s)
                             lines.Add("slider " + t.name + " = " + s.value + " (" + s.minValue + ".." + s.maxValue + ")");
+                        else if (c is TMPro.TMP_Dropdown d)
+                            lines.Add("dropdown " + t.name + " = " + d.value + " (" + string.Join(" | ", d.options.Select(o => o.text)) + ")");
+                        else if (c is UI.Image i && i.sprite != null)
+                            lines.Add("image  " + t.name + ": " + i.sprite.name);
                         else if (TextOf(c) is string text && text.Length > 0)
                             lines.Add("text   " + t.name + ": " + text.Replace("\n", " / "));
                     }
