@@ -144,19 +144,19 @@ public class CombosFinder : MonoBehaviour
             {
                 case 1:
                     defaultPlayer.combos.Add(warSbDefaultCombo);
-                    textureConfigure.playerDefault.combos.Add(warSbDefaultCombo);
+                    textureConfigure.player0.combos.Add(warSbDefaultCombo);
                     break;
                 case 2:
                     defaultPlayer.combos.Add(longSbDefaultCombo);
-                    textureConfigure.playerDefault.combos.Add(longSbDefaultCombo);
+                    textureConfigure.player0.combos.Add(longSbDefaultCombo);
                     break;
                 case 3:
                     defaultPlayer.combos.Add(singleSbDefaultCombo);
-                    textureConfigure.playerDefault.combos.Add(singleSbDefaultCombo);
+                    textureConfigure.player0.combos.Add(singleSbDefaultCombo);
                     break;
                 default:
                     defaultPlayer.combos.Add(longSbDefaultCombo);
-                    textureConfigure.playerDefault.combos.Add(longSbDefaultCombo);
+                    textureConfigure.player0.combos.Add(longSbDefaultCombo);
                     break;
             }
             // Going through this button also turns the tutorial off, the same as the guide-off
@@ -357,8 +357,8 @@ public class CombosFinder : MonoBehaviour
                     }
                     PlayerPrefs.SetString("style", "SingleSaber");
                     break;
-                // Common pools all three styles plus the common list; only the long-saber default
-                // is removed, matching the one Accept hands out.
+                // Common pools all three styles plus the common list; only the default the player
+                // owns (defaultPlayer's, which the battle sets) is removed.
                 case Style.Common:
                     foreach (Combos c in warSaberCombos)
                     {
@@ -388,17 +388,17 @@ public class CombosFinder : MonoBehaviour
                             PlayerCombosPool.Instance.pCombosPool.Add(c);
                         }
                     }
-                    if (PlayerCombosPool.Instance.pCombosPool.Contains(longSbDefaultCombo))
+                    if (PlayerCombosPool.Instance.pCombosPool.Contains(defaultPlayer.combos[0]))
                     {
-                        PlayerCombosPool.Instance.pCombosPool.Remove(longSbDefaultCombo);
+                        PlayerCombosPool.Instance.pCombosPool.Remove(defaultPlayer.combos[0]);
                     }
                     PlayerPrefs.SetString("style", "Common");
                     break;
             }
-            // Runs for every style, so under Common each non-extra common combo is added twice.
+            // Runs for every style but Common, whose case has added the common combos already.
             foreach (Combos c in commonCombos)
             {
-                if(!c.isExtra)
+                if(!c.isExtra && styleSelected != Style.Common)
                 {
                     PlayerCombosPool.Instance.pCombosPool.Add(c);
                 }
@@ -489,15 +489,15 @@ public class CombosFinder : MonoBehaviour
                             textureConfigure.saveBasic.pCombosPool.Add(c);
                         }
                     }
-                    if (textureConfigure.saveBasic.pCombosPool.Contains(longSbDefaultCombo))
+                    if (textureConfigure.saveBasic.pCombosPool.Contains(defaultPlayer.combos[0]))
                     {
-                        textureConfigure.saveBasic.pCombosPool.Remove(longSbDefaultCombo);
+                        textureConfigure.saveBasic.pCombosPool.Remove(defaultPlayer.combos[0]);
                     }
                     break;
             }
             foreach (Combos c in commonCombos)
             {
-                if (!c.isExtra)
+                if (!c.isExtra && styleSelected != Style.Common)
                 {
                     textureConfigure.saveBasic.pCombosPool.Add(c);
                 }

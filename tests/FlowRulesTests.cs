@@ -123,6 +123,25 @@ public class FlowRulesTests
         Assert.True(B == null && Sp == null && PlayerCombosPool.Instance == null);
     }
 
+    // ---------- CombosFinder ----------
+
+    [Fact]
+    public void AllCombosGivesOneDefaultAndPoolsEveryOtherComboOnce()
+    {
+        Play.Fresh(1);
+        var data = GameData.Config;
+        Play.Click("Button_RightHand");
+        Play.Click("Button_AllCombos");
+        Assert.Single(data.playerDefault.combos);
+        Play.Wait(1);
+        var owned = Assert.Single(B.currentCombos);
+        Assert.Equal("开山", owned.comboName); // the battle's roll: not the long-saber default
+        var others = data.warSaberCombos.Concat(data.longSaberCombos).Concat(data.singleSaberCombos)
+            .Concat(data.commonCombos).Where(c => !c.isExtra && c != owned);
+        Assert.Equal(others, PlayerCombosPool.Instance.pCombosPool);
+        Assert.Equal(others, data.saveBasic.pCombosPool);
+    }
+
     // ---------- SaveBasicSO ----------
 
     [Fact]
