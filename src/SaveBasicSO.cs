@@ -260,11 +260,11 @@ public class SaveBasicSO : SerializedScriptableObject
 
             }
             // Second pass re-applies saved levels to every extra effect, catching values that
-            // InitBasicCombo or other code may have reset. It indexes playerEffectsDic by every
-            // combo with extras, so such a combo needs a saved entry.
+            // InitBasicCombo or other code may have reset. A combo with extras but no saved entry
+            // (its hasExtra was off at save time) keeps its current levels.
             for (int i = 0; i < battleManager.currentCombos.Count; i++)
             {
-                if (battleManager.currentCombos[i].extraCombo.Count > 0)
+                if (battleManager.currentCombos[i].extraCombo.Count > 0 && playerEffectsDic.ContainsKey(battleManager.currentCombos[i]))
                 {
                     for (int j = 0; j < battleManager.currentCombos[i].extraCombo.Count; j++)
                     {
@@ -326,9 +326,8 @@ public class SaveBasicSO : SerializedScriptableObject
                 {
                     if (!BattleManager.Instance.pEPRound_ComboDic.ContainsKey(vel))
                     {
-                        // New keys map to the live per-round list itself, so all such keys share
-                        // one list with BattleManager.pEffectsPerRound.
-                        BattleManager.Instance.pEPRound_ComboDic.Add(vel, BattleManager.Instance.pEffectsPerRound);
+                        // Each key maps to a copy of its own saved effects, so no list is shared.
+                        BattleManager.Instance.pEPRound_ComboDic.Add(vel, new List<Combos>(pEPRound_ComboDic[vel]));
                     }
                     else
                     {
@@ -364,9 +363,8 @@ public class SaveBasicSO : SerializedScriptableObject
                 {
                     if (!BattleManager.Instance.pEPFight_ComboDic.ContainsKey(vel))
                     {
-                        // Same sharing as the per-round case: new keys point at the live per-fight
-                        // list.
-                        BattleManager.Instance.pEPFight_ComboDic.Add(vel, BattleManager.Instance.pEffectsPerFight);
+                        // As in the per-round case: a copy of this key's own saved effects.
+                        BattleManager.Instance.pEPFight_ComboDic.Add(vel, new List<Combos>(pEPFight_ComboDic[vel]));
                     }
                     else
                     {

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
@@ -191,6 +192,48 @@ public class FlowRulesTests
         Assert.Equal("护身", Assert.Single(B.pEffectsPerFight).comboName);
         Assert.True(B.Shield >= 3); // at least the fight-start 2 and the round-start 1
         Assert.Equal(GameData.Config.saveBasic.pCombosPool, PlayerCombosPool.Instance.pCombosPool);
+    }
+
+    [Fact]
+    public void ContinueWithExtrasOfAComboThatHasNoSavedEntryRestoresTheWholeRun()
+    {
+        Play.Fresh();
+        var s = GameData.Config.saveBasic;
+        var lend = GameData.Config.singleSaberCombos[3]; // its extra is saved
+        var blood = GameData.Config.commonCombos[1]; // has an extra too, but its hasExtra was off at save time
+        s.playerCombosDic[lend] = new OneCombosSaved { combo = lend };
+        s.playerCombosDic[blood] = new OneCombosSaved { combo = blood };
+        s.playerEffectsDic[lend] = new List<OneEffectSaved> { new OneEffectSaved { effect = lend.extraCombo[0], level = 2 } };
+        PlayerPrefs.SetInt("Saved", 1);
+        Play.Click("Button_Continue");
+        Play.Wait(4);
+        Assert.Equal(new[] { "开山", "借力", "燃血" }, B.currentCombos.Select(c => c.comboName));
+        Assert.Equal(2, lend.extraCombo[0].level);
+        Assert.Equal("金钟罩", Assert.Single(B.pEffectsPerRound).comboName);
+        Assert.Equal("山贼", TextOf("Text_eName"));
+    }
+
+    [Fact]
+    public void ContinueTiesEachCombosLastingEffectsToItsOwnSavedEntries()
+    {
+        Play.Fresh();
+        var s = GameData.Config.saveBasic;
+        var round = s.pEffectsPerRound[0];
+        var fight = s.pEffectsPerFight[0];
+        var hit = GameData.Config.warSaberCombos[0]; // a second combo, each of its lists holding one more effect
+        s.pEffectsPerRound.Add(round);
+        s.pEPRound_ComboDic[hit] = new List<Combos> { round };
+        s.pEffectsPerFight.Add(fight);
+        s.pEPFight_ComboDic[hit] = new List<Combos> { fight };
+        PlayerPrefs.SetInt("Saved", 1);
+        Play.Click("Button_Continue");
+        Play.Wait(4);
+        Assert.Equal(2, B.pEffectsPerRound.Count);
+        Assert.Equal(new[] { round }, B.pEPRound_ComboDic[round]);
+        Assert.Equal(new[] { round }, B.pEPRound_ComboDic[hit]);
+        Assert.Equal(2, B.pEffectsPerFight.Count);
+        Assert.Equal(new[] { fight }, B.pEPFight_ComboDic[fight]);
+        Assert.Equal(new[] { fight }, B.pEPFight_ComboDic[hit]);
     }
 
     // ---------- AdventureForest ----------
