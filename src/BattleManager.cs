@@ -615,6 +615,9 @@ public class BattleManager : MonoBehaviour, IListener
                 currentEnemy.hasUnique = enemys[defaultBattle].hasUnique;
                 currentEnemy.unique = enemys[defaultBattle].unique;
                 currentEnemy.hp = enemys[defaultBattle].hp;
+                currentEnemy.str = enemys[defaultBattle].str;
+                currentEnemy.ef = enemys[defaultBattle].ef;
+                currentEnemy.dex = enemys[defaultBattle].dex;
                 currentEnemy.htisAfterSpForce = enemys[defaultBattle].htisAfterSpForce;
                 //sliders
     
@@ -733,17 +736,21 @@ public class BattleManager : MonoBehaviour, IListener
 
     private void Update()
     {
-        // Falls back to an asset entry when no enemy is set. Note that level 1 maps to enemys
-        // here, not to enemys_Low.
+        // Falls back to an asset entry when no enemy is set, from the list Start reads for the
+        // level: 0 enemys_Kids, 1 enemys_Low, 2 enemys.
         if (currentEnemy == null)
         {
-            if (PlayerPrefs.GetInt("enemyLevel") == 1)
+            if (PlayerPrefs.GetInt("enemyLevel") == 2)
             {
                 currentEnemy = textureConfigure.enemys[defaultBattle];
             }
-            else
+            else if (PlayerPrefs.GetInt("enemyLevel") == 1)
             {
                 currentEnemy = textureConfigure.enemys_Low[defaultBattle];
+            }
+            else
+            {
+                currentEnemy = textureConfigure.enemys_Kids[defaultBattle];
             }
         }
         enemyHpText.text = String.Format("敌人Hp：{0}", currentEnemy.hp);
@@ -954,13 +961,13 @@ public class BattleManager : MonoBehaviour, IListener
             }
         }
 
-        // pCombosWorking is always a new list, so this branch is always taken. It runs only the
-        // force combos, with forceMode true, for the player side. The else branch is never
-        // reached.
-        if (pCombosWorking != null)
+        // The force combos start here, with forceMode true: both sides' when the player has a
+        // working combo, otherwise the enemy's alone.
+        if (pCombosWorking.Count > 0)
         {
             //有连招，正常显示双方技能
             CombosStart(false, true, pCombosWorking);
+            CombosStart(true, true, eCombosWorking);
         }
         else
         {
@@ -1797,10 +1804,9 @@ public class BattleManager : MonoBehaviour, IListener
                 {
                     for (int i = 0; i < combosList.Count; i++)
                     {
-                        // Indexes currentEnemy.unique by the position in combosList. In the
-                        // recursion on extraCombo, that index still refers to the top-level unique
-                        // list.
-                        if (currentEnemy.unique[i].targetHit.Contains(SpManager.Instance.currentHits[hit]))
+                        // Each combo tests its own target list, in the recursion on extraCombo
+                        // too.
+                        if (combosList[i].targetHit.Contains(SpManager.Instance.currentHits[hit]))
                         {
                             situationTemp = $"【<color=#00FFFF>"+combosList[i].comboName + "</color>】";
                             print($"<color=#DC143C>敌人</color>发动<color=#BA6DEB>杀招</color>：<color=#BA6DEB>"+combosList[i].comboName+"</color>！");

@@ -307,6 +307,31 @@ public class BattleRulesTests
     }
 
     [Fact]
+    public void FightInHit_AnEnemyForceComboFiresWithOrWithoutAPlayerCombo()
+    {
+        Play.Fresh(2);
+        Bm.currentEnemy.combos[1].isForceCombo = true;            // 蛮力 as a force combo
+        Exchange(0, 2, 3);
+        Learn(Data.longSaberCombos[3]);                           // 拨云 (守 vs 破) works beside it
+        Exchange(1, 2, 3);
+        Assert.Equal(2, EngineHost.Logged.Count(l => l.Contains("发动连招：<color=#BA6DEB>蛮力")));
+        Assert.Equal(52, Bm.Hp);
+    }
+
+    [Fact]
+    public void FightInHit_AnEnemyUniquesExtraFiresOnItsOwnTargets()
+    {
+        Play.Fresh(2);
+        var uniques = Data.enemys_Kids[2].unique;                 // 影·三连杀 vs 攻/守, 影·断魂 vs 破 for 5
+        uniques[1].hasExtra = true;
+        uniques[1].extraCombo.Add(Data.enemys_Kids[3].combos[2]); // 天罚 vs 破 for 5
+        Bm.currentEnemy.hasUnique = true;
+        Bm.currentEnemy.unique = uniques;
+        Exchange(0, 3, 4);
+        Assert.Equal(50, Bm.Hp);
+    }
+
+    [Fact]
     public void GetHanNumber_WritesChineseNumerals()
     {
         Play.Fresh(2);
