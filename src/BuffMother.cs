@@ -53,9 +53,10 @@ public class BuffMother : MonoBehaviour
             // 查找自己这边若存在相同buff，层数++
             int haveTempComboBuff = 0;
 
-            // Existing matching buffs gain layers, but a new label is still created below; only
-            // DODGE removes the new one when a match exists.
-            foreach (Transform item in BattleManager.Instance.playerBuffersMother.transform)
+            // Existing matching buffs on the panel the new label goes to (the player's for DODGE)
+            // gain layers, but a new label is still created below; only DODGE removes the new one
+            // when a match exists.
+            foreach (Transform item in isToPlayer || combo.buffType == BuffType.DODGE ? BattleManager.Instance.playerBuffersMother.transform : BattleManager.Instance.enemyBuffersMother.transform)
             {
                 if (item.GetComponent<Debuffer>() && item.GetComponent<Debuffer>().isBuff && item.GetComponent<Debuffer>().buffType == combo.buffType)
                 {

@@ -460,6 +460,18 @@ public class BattleRulesTests
     }
 
     [Fact]
+    public void BuffMother_AnEnemySideBuffStacksOnTheEnemysPanelOnly()
+    {
+        Play.Fresh(2);
+        var bait = Bm.currentEnemy.combos[2];                     // 卖破绽: a temp-combo buff
+        InFrame(() => EffectsAssembly.BasicEffect(true, EffectType.BUFF, 0, bait));
+        InFrame(() => EffectsAssembly.BasicEffect(false, EffectType.BUFF, 0, bait));
+        InFrame(() => EffectsAssembly.BasicEffect(false, EffectType.BUFF, 0, bait));
+        Assert.Equal(0, Assert.Single(Labels(Bm.playerBuffersMother)).Layer);
+        Assert.Equal(new[] { 1, 0 }, Labels(Bm.enemyBuffersMother).Select(l => l.Layer));
+    }
+
+    [Fact]
     public void BuffMother_DebuffsLabelTheTargetStackToAFullHitAndForceThePointsAndPassivesStayOne()
     {
         Play.Fresh(2);
