@@ -200,11 +200,11 @@ public class Combos : ScriptableObject
 		{
 			for (int j = 0; j < combos.Count; j++) // 总长度为n 现在是第i个, 现在应该check + 1到 + n - 1 - i位置
 			{
-				if (i + j < SpManager.Instance.currentHits.Count)
+				// The combo's first j + 1 hits count only where they sit at i and end the queued
+				// hits, so that the combo can go on from there.
+				if (i + j + 1 == SpManager.Instance.hitSpot)
 				{
-					// Substring matching on the packed digits finds the combo prefix anywhere in
-					// the current hits, not only at the end.
-					if (BattleManager.Instance.ComboToIntOrder(SpManager.Instance.currentHits).ToString().Contains(ComboToIntOrder(j + 1).ToString()))
+					if (BattleManager.Instance.ComboToIntOrder(SpManager.Instance.currentHits.GetRange(i, j + 1)) == ComboToIntOrder(j + 1))
 					{
 						for (int k = 0; k < j + 1; k++)
 						{
@@ -355,11 +355,14 @@ public class Combos : ScriptableObject
 		}
     }
 
+	string infoTemplate;
+
 	public void RefreshValueInInfo()
     {
-		// Replacement overwrites info, so only the first call finds {value}; later level changes
-		// are not reflected.
-		info = info.Replace("{value}", $"{GetMixedEffectRatio()}");
+		// The text with {value} is kept from the first call, so every call fills in the current
+		// value.
+		if (infoTemplate == null) infoTemplate = info;
+		info = infoTemplate.Replace("{value}", $"{GetMixedEffectRatio()}");
 	}
     /// <summary>
     /// Values grow linearly with level, e.g. effectRatio 5, updateSolid 2, level 3 gives 11. A

@@ -284,7 +284,7 @@ public class FightingTimer : MonoBehaviour, IListener
                 break;
             case 2:
                 EventManager.Instance.PostNotification(isPlayer ? EVENT_TYPE.P_DEFENSE : EVENT_TYPE.E_DEFENSE, this);
-                p_SpineController.isDefending = true;
+                if (isPlayer) p_SpineController.isDefending = true;
                 break;
             case 3:
                 if (isPlayer)

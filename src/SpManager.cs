@@ -332,6 +332,7 @@ public class SpManager : MonoBehaviour, IListener
         if (SceneManager.GetActiveScene().buildIndex != (int)SceneList.Battle_0)
         {
             Destroy(gameObject);
+            return;
         }
         SetUIHandMode(LeftMode);
 
@@ -869,8 +870,9 @@ public class SpManager : MonoBehaviour, IListener
                     }
                 }
 
-                // Temporary modifiers are added after all dice and before the zero check, so a
-                // negative modifier that empties a pool is still lifted back to 1 below.
+                // Temporary modifiers are added after all dice and before the floor check, so a
+                // negative modifier that empties a pool, or takes it below zero, is lifted back to
+                // 1 below.
                 CurrentSpsA += SpTempA;
                 CurrentSpsD += SpTempD;
                 CurrentSpsB += SpTempB;
@@ -879,9 +881,9 @@ public class SpManager : MonoBehaviour, IListener
 
                 // Every pool ends the round with at least 1 point, so each spend button starts the
                 // round usable; with six dice in three pools this can push the total to 7 or 8.
-                if (CurrentSpsA == 0) { CurrentSpsA += 1; }
-                if (CurrentSpsD == 0) { CurrentSpsD += 1; }
-                if (CurrentSpsB == 0) { CurrentSpsB += 1; }
+                if (CurrentSpsA <= 0) { CurrentSpsA = 1; }
+                if (CurrentSpsD <= 0) { CurrentSpsD = 1; }
+                if (CurrentSpsB <= 0) { CurrentSpsB = 1; }
                 // The queue is cleared first and the slot index reset last, so SpSpend writes into
                 // slot 0 of an empty queue and posts P_PRE again on the first pick.
                 hitSpot = 0;//点位归零
