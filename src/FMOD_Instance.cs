@@ -1,10 +1,11 @@
+using System.Collections.Generic;
 using UnityEngine;
 using FMODUnity;
 using FMOD.Studio;
 
 /// <summary>
-/// Persistent sound singleton. Every effect call creates a new FMOD event instance and, depending
-/// on a 1–10 roll, starts it.
+/// Persistent sound singleton. An effect call that passes a 1–10 roll creates a new FMOD event
+/// instance, starts it and releases it; a call with stop set stops the one last started for that event.
 /// </summary>
 public class FMOD_Instance : MonoBehaviour
 {
@@ -39,6 +40,7 @@ public class FMOD_Instance : MonoBehaviour
     [EventRef]
     public string eUnique;
     public EventInstance playerState;
+    Dictionary<string, EventInstance> started = new Dictionary<string, EventInstance>();
     public bool bgmMuted;
     public bool effMuted;
 
@@ -81,9 +83,8 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            // playerState always ends up holding the last instance created, even when the roll
-            // below skips starting it.
-            playerState = RuntimeManager.CreateInstance(eventName);
+            // playerState holds the instance last started, or the one a stop call halts; a roll
+            // that skips starting creates none.
             if (stop == false)
             {
                 // The integer Random.Range excludes its max, so the roll is 1–10. ratio 10 always
@@ -92,9 +93,12 @@ public class FMOD_Instance : MonoBehaviour
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(eventName);
                 playerState.start();
+                playerState.release();
+                started[eventName] = playerState;
             }
-            else
+            else if (started.TryGetValue(eventName, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -107,16 +111,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(blade);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(blade);
                 playerState.start();
+                playerState.release();
+                started[blade] = playerState;
             }
-            else
+            else if (started.TryGetValue(blade, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -126,16 +132,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(blade_Wave);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(blade_Wave);
                 playerState.start();
+                playerState.release();
+                started[blade_Wave] = playerState;
             }
-            else
+            else if (started.TryGetValue(blade_Wave, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -144,16 +152,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(cloth);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(cloth);
                 playerState.start();
+                playerState.release();
+                started[cloth] = playerState;
             }
-            else
+            else if (started.TryGetValue(cloth, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -162,16 +172,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(dam);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(dam);
                 playerState.start();
+                playerState.release();
+                started[dam] = playerState;
             }
-            else
+            else if (started.TryGetValue(dam, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -180,16 +192,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(hit);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(hit);
                 playerState.start();
+                playerState.release();
+                started[hit] = playerState;
             }
-            else
+            else if (started.TryGetValue(hit, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -198,16 +212,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(scratch);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(scratch);
                 playerState.start();
+                playerState.release();
+                started[scratch] = playerState;
             }
-            else
+            else if (started.TryGetValue(scratch, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -216,16 +232,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(step);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(step);
                 playerState.start();
+                playerState.release();
+                started[step] = playerState;
             }
-            else
+            else if (started.TryGetValue(step, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -234,16 +252,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(wood_Wave);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(wood_Wave);
                 playerState.start();
+                playerState.release();
+                started[wood_Wave] = playerState;
             }
-            else
+            else if (started.TryGetValue(wood_Wave, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -252,16 +272,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(dead);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(dead);
                 playerState.start();
+                playerState.release();
+                started[dead] = playerState;
             }
-            else
+            else if (started.TryGetValue(dead, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }
@@ -269,16 +291,18 @@ public class FMOD_Instance : MonoBehaviour
     {
         if (effMuted == false)
         {
-            playerState = RuntimeManager.CreateInstance(eUnique);
             if (stop == false)
             {
                 if (UnityEngine.Random.Range(1, 11) > ratio)
                 {
                     return;
                 }
+                playerState = RuntimeManager.CreateInstance(eUnique);
                 playerState.start();
+                playerState.release();
+                started[eUnique] = playerState;
             }
-            else
+            else if (started.TryGetValue(eUnique, out playerState))
                 playerState.stop(FMOD.Studio.STOP_MODE.IMMEDIATE);
         }
     }

@@ -276,6 +276,36 @@ public class JobTests
     }
 
     [Fact]
+    public void Job14_EffectInstancesAreReleasedAndARollThatSkipsMakesNone()
+    {
+        Play.Fresh();
+        var sound = FMOD_Instance.Instance;
+        int held = FMODUnity.RuntimeManager.UnreleasedInstances;
+        sound.CommonOneShot("event:/effects/MainMenu/bladeUp");
+        sound.CommonOneShot("event:/effects/MainMenu/bladeUp", false, 0);
+        Assert.Equal(held, FMODUnity.RuntimeManager.UnreleasedInstances);
+        sound.BladeFmod();
+        sound.StepFmod(false, 0);
+        Assert.Equal(held, FMODUnity.RuntimeManager.UnreleasedInstances);
+    }
+
+    [Fact]
+    public void Job14_StopHaltsTheEffectStartedEarlier()
+    {
+        Play.Fresh();
+        var sound = FMOD_Instance.Instance;
+        sound.CommonOneShot("event:/effects/MainMenu/bladeUp");
+        var common = sound.playerState;
+        sound.BladeFmod();
+        var blade = sound.playerState;
+        sound.CommonOneShot("event:/effects/MainMenu/bladeUp", true);
+        sound.BladeFmod(true);
+        common.getPlaybackState(out var c);
+        blade.getPlaybackState(out var b);
+        Assert.Equal((FMOD.Studio.PLAYBACK_STATE.STOPPED, FMOD.Studio.PLAYBACK_STATE.STOPPED), (c, b));
+    }
+
+    [Fact]
     public void Job16_DropdownSampleReadsTheChoice()
     {
         Play.Fresh(3);
