@@ -66,8 +66,8 @@ public class GuideManager : MonoBehaviour, IListener
     }
     
     /// <summary>
-    /// Callers must keep currentStep below guideList.Count. Only the GUIDE_STEP_DONE path checks
-    /// it.
+    /// Callers must keep currentStep below guideList.Count. The GUIDE_STEP_DONE and ROUND_END paths
+    /// check it.
     /// </summary>
     public void Next()
     {
@@ -191,7 +191,8 @@ public class GuideManager : MonoBehaviour, IListener
         {
             guideList[currentStep].parent = GameObject.Find("btn_Defense_Spend").transform;
         }
-        else
+        // forceSkill 0 keeps a parent set in the inspector; without one the mask goes on 破.
+        else if (guideList[currentStep].forceSkill != 0 || guideList[currentStep].parent == null)
         {
             guideList[currentStep].parent = GameObject.Find("btn_Break_Spend").transform;
         }
@@ -250,10 +251,14 @@ public class GuideManager : MonoBehaviour, IListener
                 Destroy(gameObject);
                 break;
             case EVENT_TYPE.ROUND_END:
+                // A round end after the last step ends the guide, as a step-done click does.
                 if (waitingForRoundEnd)
                 {
                     waitingForRoundEnd = false;
-                    Next();
+                    if (currentStep < guideList.Count)
+                        Next();
+                    else
+                        Destroy(gameObject);
                 }
                 break;
         }

@@ -446,4 +446,33 @@ public class FlowRulesTests
         var step = GameObject.Find("GuideManager(Clone)").GetComponent<GuideManager>().guideList[1];
         Assert.Equal((0, "btn_Break_Spend"), (step.forceSkill, step.parent.name));
     }
+
+    [Fact]
+    public void GuideStepWithForceSkill0KeepsTheParentSetInTheInspector()
+    {
+        Play.Fresh();
+        PlayerPrefs.SetInt("GuideMain", 1);
+        EngineHost.LoadSceneNow(2);
+        EngineHost.Frame(0.02f);
+        var step = GameObject.Find("GuideManager(Clone)").GetComponent<GuideManager>().guideList[1];
+        step.parent = GameObject.Find("ButtonGo").transform; // as wired in the inspector
+        Play.Click("GuideMaskButton(Clone)");
+        Assert.Equal("ButtonGo", step.parent.name);
+    }
+
+    [Fact]
+    public void GuideWhoseLastStepWaitsForTheRoundEndEndsWithTheRound()
+    {
+        Play.Fresh();
+        GameData.MainGuide.GetComponent<GuideManager>().guideList.RemoveRange(3, 3); // ends on the 出招 step
+        Setup("Button_SingleSaber", "Button_GuideOn");
+        Play.Click("GuideMaskButton(Clone)");
+        Play.Click("btn_Break_Spend");
+        Play.Click("GuideMaskButton(Clone)");
+        for (int i = 0; i < 5; i++)
+            Play.Click("btn_Break_Spend");
+        Play.Click("ButtonGo");
+        Until(() => !Shown("GuideManager(Clone)"));
+        Assert.False(Play.Logged("Exception"));
+    }
 }
