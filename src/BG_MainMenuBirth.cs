@@ -6,8 +6,14 @@ using Spine.Unity.Examples;
 public class BG_MainMenuBirth : MonoBehaviour {
     public Object mainMenuBG;
 
+    SkeletonGraphic skeletonAnimation;
+
     private void OnEnable() {
-     // Each enable adds another copy, positioned relative to this transform.
-     SkeletonGraphic   skeletonAnimation=((GameObject)Instantiate(mainMenuBG, transform, false)).GetComponent<SkeletonGraphic>();
+     // Each enable adds a fresh copy, positioned relative to this transform; disabling removes it.
+     skeletonAnimation=((GameObject)Instantiate(mainMenuBG, transform, false)).GetComponent<SkeletonGraphic>();
     } 
+
+    private void OnDisable() {
+     Destroy(skeletonAnimation.gameObject);
+    }
 }

@@ -17,7 +17,8 @@ public class BackGroundsManager : SerializedMonoBehaviour
     public static BackGroundsManager Instance { get => instance; set => value = instance; }
     private void Awake()
     {
-        // The first instance survives scene loads. Later copies are removed here.
+        // The first instance survives scene loads. Later copies are removed here with their
+        // GameObject and its children.
         if (instance == null)
         {
             instance = this;
@@ -25,7 +26,7 @@ public class BackGroundsManager : SerializedMonoBehaviour
         }
         else
         {
-            DestroyImmediate(this);
+            DestroyImmediate(gameObject);
             return;
         }
     }

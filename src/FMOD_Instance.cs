@@ -47,8 +47,7 @@ public class FMOD_Instance : MonoBehaviour
     public StudioEventEmitter bgm;
 
     /// <summary>
-    /// The first instance survives scene loads. A later duplicate removes only this component, so
-    /// its GameObject stays.
+    /// The first instance survives scene loads. A later duplicate removes its whole GameObject.
     /// </summary>
     private void Awake()
     {
@@ -59,7 +58,7 @@ public class FMOD_Instance : MonoBehaviour
         }
         else
         {
-            DestroyImmediate(this);
+            DestroyImmediate(gameObject);
         }
     }
 

@@ -25,12 +25,14 @@ public class GuideMask : MonoBehaviour, IListener
 		EventManager.Instance.AddListener(EVENT_TYPE.GUIDE_OVER, this);
 		
 		// When the parent is a Button and isClickInside is set, only a tap on that element
-		// advances; otherwise a full-screen button catches taps anywhere.
+		// advances; otherwise a full-screen button catches taps anywhere. The button outlives
+		// this mask, so its listener posts only while the mask is alive.
 		if (transform.parent.GetComponent<Button>() && isClickInside)
 		{
 			transform.parent.GetComponent<Button>().onClick.AddListener(delegate
 			{
-				EventManager.Instance.PostNotification(EVENT_TYPE.GUIDE_STEP_DONE, this);
+				if (this != null)
+					EventManager.Instance.PostNotification(EVENT_TYPE.GUIDE_STEP_DONE, this);
 			});
 			SetMask();
 		}
